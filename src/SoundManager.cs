@@ -27,7 +27,7 @@ public class SoundManager : MonoBehaviour {
 	/// Adds the new object to SoundSources so StopAllSounds and the pitch methods reach it;
 	/// AutoDestruct is given the clip length plus 0.5 seconds.
 	/// </summary>
-	public static void PlaySound(int id, float volume, bool randomPitch) { //for instant play
+	public static void PlaySound(int id, float volume = 1f, bool randomPitch = false) { //for instant play
 		GameObject soundSource = new GameObject("AudioSource");
 		SoundSources.Add(soundSource);
 		soundSource.AddComponent<AudioSource>();
