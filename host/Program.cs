@@ -88,6 +88,7 @@ public static class Program
                 if (argument != null && target == null)
                 {
                     Console.WriteLine("no object " + argument);
+                    return;
                 }
                 foreach (GameObject root in target == null ? Player.Roots : new[] { target })
                 {

@@ -473,10 +473,10 @@ public class Main : MonoBehaviour
 
 					_game.GetComponent<Game>().BadLine.GetComponent<BadLine>().HideBadLine();
 					_mainMenu.GetComponent<MainMenu>().CloseGamePole();
-					_mainMenu.GetComponent<MainMenu>().ShowMenu();
 					// Restores normal time in case the menu was left from pause, then marks the
 					// game stopped.
 					StartButtonFunc("Unpause");
+					_mainMenu.GetComponent<MainMenu>().ShowMenu();
 					GameStarted = false;
 					
 					SoundManager.PlaySound(UnityEngine.Random.Range(10, 12));
@@ -488,8 +488,8 @@ public class Main : MonoBehaviour
 					SoundManager.StopAllSounds();
 
 					_mainMenu.GetComponent<MainMenu>().CloseScore();
-					_mainMenu.GetComponent<MainMenu>().ShowMenu();
 					StartButtonFunc("Unpause");
+					_mainMenu.GetComponent<MainMenu>().ShowMenu();
 					GameStarted = false;
 					SoundManager.PlaySound(UnityEngine.Random.Range(10, 12));
 

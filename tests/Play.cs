@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -50,6 +51,31 @@ static class Play
         {
             Program.Run(line);
         }
+    }
+
+    /// <summary>
+    /// Through the menus into a game of that grid ("3x3" or "3x4"), then the two seconds before it starts.
+    /// </summary>
+    public static Game StartGame(string grid)
+    {
+        Run("wait 2", "press StartButton", "release", "press Play" + grid + "Button", "release", "wait 2.1");
+        return Get<Game>("Game");
+    }
+
+    /// <summary>
+    /// Presses the current task's first gyro and moves through the rest in the task's own order.
+    /// </summary>
+    public static int Link(Game game)
+    {
+        string grid = game.GameType == Game.GameTyp.G3X3 ? "Gyro3x3_" : "Gyro3x4_";
+        List<int> ids = new List<int>(game.CurGameTask.GetComponent<GameTask>().TaskPointsId);
+        Run("press " + grid + ids[0]);
+        foreach (int id in ids.GetRange(1, ids.Count - 1))
+        {
+            Run("move " + grid + id);
+        }
+        Run("release");
+        return ids.Count;
     }
 
     public static T Get<T>(string name) where T : Component
