@@ -139,6 +139,10 @@ public static class Program
         {
             line += " renderer " + (shownObject.renderer.enabled ? "on " : "off ") + shownObject.renderer.material.color;
         }
+        if (shownObject.GetComponent<BoxCollider>() != null)
+        {
+            line += " collider " + (shownObject.collider.enabled ? "on" : "off") + " at " + shown.position;
+        }
         if (shownObject.animation != null && shownObject.animation.lastPlayed != null)
         {
             line += " played " + shownObject.animation.lastPlayed;

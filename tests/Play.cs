@@ -41,6 +41,7 @@ static class Play
         Main.Coins = Main.Score3X3 = Main.Score3X4 = Game.CurGameScore = 0;
         AdvertisementHandler.AdsDisabled = AdvertisementHandler.Created = AdvertisementHandler.Shown = false;
         AndroidPurchases.Bought.Clear();
+        AndroidPurchases.Requested = null;
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ClosedPort);
         Program.Start(Prefs);
     }
