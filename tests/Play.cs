@@ -19,7 +19,7 @@ static class Play
     static readonly int ClosedPort = FreePort();
 
     /// <summary>
-    /// A loopback port that nothing listens on.
+    /// A loopback port that nothing listens on (until a test starts the leaderboard there).
     /// </summary>
     public static int FreePort()
     {
