@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Leaderboard;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -20,11 +21,11 @@ public class BoardTests
     }
 
     [Fact]
-    public void NewPlayersAreNumberedBySubmittedTotalsAndShownBestFirst()
+    public async Task NewPlayersAreNumberedBySubmittedTotalsAndShownBestFirst()
     {
         int port = Play.FreePort();
         WebApplication board = Board.Build(port);
-        board.StartAsync().Wait();
+        await board.StartAsync();
         try
         {
             string first = Path.GetTempFileName(), second = Path.GetTempFileName();
@@ -41,7 +42,7 @@ public class BoardTests
         }
         finally
         {
-            board.StopAsync().Wait();
+            await board.StopAsync();
         }
     }
 

@@ -25,7 +25,7 @@ namespace UnityEngine
             copy.name = original.name + "(Clone)";
             foreach (MonoBehaviour behaviour in Player.Behaviours.ToArray())
             {
-                if (!behaviour.awoken && behaviour.transform.IsUnder(copy.transform))
+                if (!behaviour.awoken && behaviour.gameObject.activeInHierarchy && behaviour.transform.IsUnder(copy.transform))
                 {
                     Player.Wake(behaviour);
                 }
