@@ -154,11 +154,12 @@ public static class Scene
 
     /// <summary>
     /// Gyros row by row from the top, 2 apart, the rows at y 3, 1 and -1 so that y 0 stays free
-    /// for the shop pivot behind them.
+    /// for the shop pivot behind them. Their bonus images share one mesh, as a prefab's copies do.
     /// </summary>
     static GameObject[] Grid(GameObject parent, string name, int columns, int count)
     {
         GameObject[] gyros = new GameObject[count];
+        Mesh bonusMesh = new Mesh();
         for (int i = 0; i < count; i++)
         {
             gyros[i] = Make(name + i, parent, 2 * (i % columns) - (columns - 1), 3 - 2 * (i / columns), 0, typeof(BoxCollider));
@@ -167,7 +168,7 @@ public static class Scene
             gyros[i].AddComponent<Gyro>().Id = i;
             Make("GyroImg", gyros[i], 0, 0, 0, typeof(MeshFilter));
             Make("LampImg", gyros[i], 0, 0, 0, typeof(Renderer));
-            Make("BonusImg", gyros[i], 0, 0, -0.1f, typeof(Renderer), typeof(MeshFilter), typeof(Animation));
+            Make("BonusImg", gyros[i], 0, 0, -0.1f, typeof(Renderer), typeof(MeshFilter), typeof(Animation)).GetComponent<MeshFilter>().sharedMesh = bonusMesh;
             Make("BonusBgImg", gyros[i], 0, 0, -0.05f, typeof(Renderer), typeof(Animation));
         }
         return gyros;

@@ -270,7 +270,8 @@ public class Game : MonoBehaviour
     {
         if (CheckGyro(RayHitGame.collider.GetComponent<Gyro>().Id) && !RayHitGame.collider.GetComponent<Gyro>().Counter)
         {
-            StartCoroutine(LineEffectAnim());
+            StopCoroutine("LineEffectAnim");
+            StartCoroutine("LineEffectAnim");
 
             if (RayHitGame.collider.GetComponent<Gyro>().Bonus)
             {
@@ -771,7 +772,7 @@ public class Game : MonoBehaviour
             ShowMessage(2f, "GODLIKE", 1f);
         }
 
-        ReturnLine(RayHitGame.collider.GetComponent<Gyro>().Id);
+        ReturnLine(_lastGyro.GetComponent<Gyro>().Id);
 
         LinePoint.animation.Play("LinePointHide");
 

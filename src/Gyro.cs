@@ -66,8 +66,7 @@ public class Gyro : MonoBehaviour {
 	{
 		BonusId = id;
 		_bonusImg.renderer.enabled = true;
-		// Writes to the shared mesh, so every gyro using the same mesh also gets these bonus UVs.
-		_bonusImg.GetComponent<MeshFilter> ().sharedMesh.uv = imgCoors;
+		_bonusImg.GetComponent<MeshFilter> ().mesh.uv = imgCoors;
 		_bonusImg.animation.Play ("GyroBonusShow");
 		_bonusBgImg.animation.Play ("GyroBonusImgShow");
 		_bonusBgImg.renderer.enabled = true;

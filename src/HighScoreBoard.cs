@@ -23,12 +23,15 @@ public class HighScoreBoard : MonoBehaviour
 			WWW scoreWww = new WWW("http://dreamlo.com/lb/YOUR_PUBLIC_CODE/pipe");
 			yield return scoreWww;
 
+			if(scoreWww.error == null)
+			{
 			_highScores = scoreWww.text;
 			string[] rows = _highScores.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
 			// The name is saved to PlayerPrefs so the same board entry is reused on later runs.
 			PlayerPrefs.SetString("PlayerName", "Player" + rows.Length);
 			Main.PlayerName = "Player" + rows.Length;
+			}
 		}
 
 		WWW www = new WWW("http://dreamlo.com/lb/YOUR_PRIVATE_CODE/add/" + 

@@ -236,7 +236,7 @@ public class Main : MonoBehaviour
 					ColorPoint.transform.GetChild(0).animation.Play("HideColorPoint");
 				}
 
-				if(RayHitMenu.collider.tag == "Shop")
+				if(RayHitMenu.collider.tag == "Shop" && _canDragShop)
 				{
 					// Release speed is the x distance moved since YieldTap last sampled, up to 0.1
 					// s earlier.
@@ -317,7 +317,7 @@ public class Main : MonoBehaviour
 	{
 		while(true)
 		{
-			if(RayHitMenu.collider.tag == "Shop" && _canDragShop)
+			if(RayHitMenu.collider != null && RayHitMenu.collider.tag == "Shop" && _canDragShop)
 			{
 				_lastTapByX = RayHitMenu.point.x;
 			}

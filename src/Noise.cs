@@ -16,7 +16,7 @@ public class Noise : MonoBehaviour {
 
 	void Update () 
 	{
-		if (_noised) {
+		if (_noised || gameObject.renderer.enabled) {
 			gameObject.renderer.enabled = true;
 				gameObject.renderer.material.mainTextureOffset += new Vector2 (0, Time.deltaTime * 4);
 			// Alpha fades from 0.6 to 0 over one second after StartNoise.

@@ -12,9 +12,7 @@ public class TextureAnim : MonoBehaviour {
 	{
 		if(GetComponent<Renderer>() != null)
 		{
-		// Adds the current x offset back onto itself, so any nonzero x offset keeps growing each
-		// frame.
-		renderer.material.mainTextureOffset += new Vector2 (renderer.material.mainTextureOffset.x, Time.deltaTime * Speed);
+		renderer.material.mainTextureOffset += new Vector2 (0, Time.deltaTime * Speed);
 		}
 	}
 

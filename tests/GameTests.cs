@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -220,6 +221,7 @@ public class GameTests
             Play.Run("press GameTask3x3", "release");
             Gyro[] bonuses = game.Gyros3X3.Select(g => g.GetComponent<Gyro>()).Where(g => g.Bonus).ToArray();
             Assert.InRange(bonuses.Length, 0, 1);
+            Assert.All(bonuses, b => Assert.Single(game.Gyros3X3, g => g.transform.Find("BonusImg").GetComponent<MeshFilter>().sharedMesh == b.transform.Find("BonusImg").GetComponent<MeshFilter>().sharedMesh));
             placed += bonuses.Length;
             Assert.All(bonuses, g => Assert.Contains(g.BonusId, new[] { 0, 4 }));
             Assert.All(bonuses, g => Assert.True(g.transform.Find("BonusImg").renderer.enabled));
@@ -341,6 +343,27 @@ public class GameTests
         Assert.False(timed.Timed);
         Assert.Equal("TimeShapeHide", shape.animation.lastPlayed);
         Assert.InRange(game.GameTime, time - 0.45f, time - 0.2f);
+
+        List<int> path = null; // a task ending on the timed gyro, held until its shape ends with the pointer off the gyros
+        while (path == null && Main.GameStarted)
+        {
+            Play.Run("press GameTask3x3", "release");
+            path = new List<int>(task.TaskPointsId);
+            if (gyros[path[0]].Timed)
+            {
+                path.Reverse();
+            }
+            path = gyros[path[path.Count - 1]].Timed ? path : null;
+        }
+        while (badLine.Enabled)
+        {
+            Play.Run("wait 0.3");
+        }
+        int level = game.CurLvl;
+        Play.Run("press " + gyros[path[0]].name);
+        Play.Run(path.Skip(1).Select(id => "move " + gyros[id].name).ToArray());
+        Play.Run("move ScoreText", "wait 1.1", "release");
+        Assert.Equal(level + 1, game.CurLvl);
 
         while (game.CurLvl <= 120 && Main.GameStarted)
         {

@@ -72,11 +72,22 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh = new Mesh();
+        Mesh _ownMesh;
 
+        /// <summary>
+        /// This filter's own copy of the shared mesh, made on first use, as Unity does.
+        /// </summary>
         public Mesh mesh
         {
-            get { return sharedMesh; }
-            set { sharedMesh = value; }
+            get
+            {
+                if (_ownMesh != sharedMesh)
+                {
+                    _ownMesh = sharedMesh = new Mesh { uv = (Vector2[])sharedMesh.uv.Clone() };
+                }
+                return sharedMesh;
+            }
+            set { _ownMesh = sharedMesh = value; }
         }
     }
 
