@@ -155,7 +155,7 @@ public class Game : MonoBehaviour
         // match, or SetPosition runs past the end.
         _maxLineConnections = 18;
 
-        _linePositions = new Vector3[18];
+        _linePositions = new Vector3[_maxLineConnections];
         Line.GetComponent<LineRenderer>().SetVertexCount(_maxLineConnections);
 
         CurGameTask = _gameTask3X3.gameObject;
@@ -190,7 +190,7 @@ public class Game : MonoBehaviour
         // Two line vertices per grid cell (12 × 2).
         _maxLineConnections = 24;
 
-        _linePositions = new Vector3[24];
+        _linePositions = new Vector3[_maxLineConnections];
         Line.GetComponent<LineRenderer>().SetVertexCount(_maxLineConnections);
 
         CurGameTask = _gameTask3X4.gameObject;
@@ -566,8 +566,6 @@ public class Game : MonoBehaviour
 
                                             _linkedGyros++;
 
-                                            int lgy = _linkedGyros;
-
                                             RayHitGame.collider.GetComponent<Gyro>().Linked = true;
 
                                             RayHitGame.collider.GetComponent<Gyro>().LerpColor(Colors[0]);
@@ -826,7 +824,7 @@ public class Game : MonoBehaviour
             CurGameTask.animation.Play("GameTaskClose");
         }
 
-        GameObject timeMessage = (GameObject)Instantiate(Resources.Load("TimeMessage"), new Vector3(0f, 0f, 9f), Quaternion.identity);
+        Instantiate(Resources.Load("TimeMessage"), new Vector3(0f, 0f, 9f), Quaternion.identity);
         ShowMessage(0f, "time's up", 1f);
 
         _mainMenu.GetComponent<MainMenu>().ShowScore();
@@ -872,7 +870,7 @@ public class Game : MonoBehaviour
 
     void InstantiateSparkles(Vector3 position)
     {
-        GameObject _s = (GameObject)Instantiate((GameObject)Resources.Load("Sparkles"), new Vector3(position.x, position.y, 2f),
+        Instantiate(Resources.Load("Sparkles"), new Vector3(position.x, position.y, 2f),
             Quaternion.identity);
 
         SoundManager.PlaySound(0, 0.8f, true);
