@@ -8,10 +8,10 @@ public class AutoDestruct : MonoBehaviour {
 
 	void Start () 
 	{
-	StartCoroutine (@yield ());
+	StartCoroutine (DestroyAfterLifeTime ());
 	}
 
-	IEnumerator @yield() 
+	IEnumerator DestroyAfterLifeTime() 
 	{
 		// Waits LifeTime seconds of scaled time; zero or negative removes the object on the next
 		// frame.

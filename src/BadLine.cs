@@ -31,17 +31,17 @@ public class BadLine : MonoBehaviour {
 	{
 		if (Enabled) {
 			// Sweep progress: 0.4 per second, so a full pass from -4 to 4 takes 2.5 seconds.
-			float _forTime = (Time.time - _lastTime) * 0.4f;
+			float sweepProgress = (Time.time - _lastTime) * 0.4f;
 			
 			if (BadLineType == BadLineTyp.Vertical) {
-				transform.position = Vector3.Lerp (new Vector3 (_moveFrom, 0, transform.position.z), new Vector3 (_moveTo, 0, transform.position.z), _forTime);
+				transform.position = Vector3.Lerp (new Vector3 (_moveFrom, 0, transform.position.z), new Vector3 (_moveTo, 0, transform.position.z), sweepProgress);
 			} else {
-				transform.position = Vector3.Lerp (new Vector3 (0, _moveFrom, transform.position.z), new Vector3 (0, _moveTo, transform.position.z), _forTime);
+				transform.position = Vector3.Lerp (new Vector3 (0, _moveFrom, transform.position.z), new Vector3 (0, _moveTo, transform.position.z), sweepProgress);
 			}
 			
 			// Once the sweep reaches 1 the line hides itself and switches off its collider and
 			// loop sound.
-			if (_forTime >= 1) {HideBadLine ();}
+			if (sweepProgress >= 1) {HideBadLine ();}
 			
 			// The jitter is not redrawn while the game is nearly paused, so the line freezes
 			// instead of flickering.

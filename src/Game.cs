@@ -711,7 +711,7 @@ public class Game : MonoBehaviour
     /// </summary>
     void NewLevel()
     {
-        int l = _linkedGyros;
+        int linkedGyros = _linkedGyros;
 
         bool improveGyro = false;
 
@@ -779,7 +779,7 @@ public class Game : MonoBehaviour
         // Score for a level is linked gyros × ScorePerGyro × multiplier, plus 10 per improved
         // gyro. For example, 4 × 10 × 3 + 2 × 10 = 140. The argument is computed before the
         // multiplier resets to 1.
-        StartCoroutine(AddScore(l * ScorePerGyro * GameScoreMultiply + gyrosCount * 10));
+        StartCoroutine(AddScore(linkedGyros * ScorePerGyro * GameScoreMultiply + gyrosCount * 10));
         GameScoreMultiply = 1;
 
         StartCoroutine(AddTime(1));
@@ -1028,23 +1028,23 @@ public class Game : MonoBehaviour
             }
             else
             {
-                int t2 = 0;
+                int tradeCount = 0;
 
                 for (int i = 3; i < 6; i++)
                 {
                     if (Main.TradeBought[i])
                     {
-                        t2++;
+                        tradeCount++;
                     }
                 }
 
-                // Time and coin bonuses are ids 4..4+t2. Id 7 (a coin) can come up only when all
+                // Time and coin bonuses are ids 4..4+tradeCount. Id 7 (a coin) can come up only when all
                 // three later trades are bought.
-                int b2 = Random.Range(4, t2 + 5);
+                int bonusId = Random.Range(4, tradeCount + 5);
 
-                Debug.Log(b2);
+                Debug.Log(bonusId);
 
-                _curGyros[rd].GetComponent<Gyro>().SetBonus(BonusImg[b2].AtlasUv, b2);
+                _curGyros[rd].GetComponent<Gyro>().SetBonus(BonusImg[bonusId].AtlasUv, bonusId);
             }
         }
     }
